@@ -1,0 +1,98 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Configuration;
+using System.Diagnostics;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Threading;
+using QuavoTro;
+
+namespace KIM_Assist {
+   /// <summary>
+   /// Interaction logic for App.xaml
+   /// </summary>
+   public partial class App : Application {
+      string argsLine = " ";
+      string dataVersionPath = ".\\data\\data.xml";
+      string assistVersionPath = ".\\assist.xml";
+      string updaterVersionPath = ".\\updater\\updater.xml";
+
+      private async void App_Startup(object sender, StartupEventArgs e) {
+         for (int i = 0; i != e.Args.Length; ++i) {
+            string[] x = e.Args[i].Split('=');
+            if (x.Length == 2) {
+               argsLine += " " + x[0] + "=\"" + x[1] +"\"";
+            }
+            else {
+               argsLine += " " + e.Args[i];
+            }
+         }
+
+         try {
+            foreach(Process item in Process.GetProcessesByName("KIM Updater"))
+            {
+               item.Kill();
+            }
+
+            if (!await UpdateUpdater()) {
+               if (!await UpdateAssist()) {
+                  if (!await UpdateData()) {
+                     LunchProgram();
+                  }
+               }
+            }
+         }
+         catch (Exception) {
+            LunchProgram();
+         }
+      }
+
+      private void LunchProgram() {
+         if (!QuavoTro.Shell.RunJavaProgram(argsLine)) {
+            MessageBox.Show("Die Datei data.xml ist nicht vorhanden. KIM Assist kann nicht gestartet werden.");
+         }
+         Application.Current.Shutdown();
+      }
+
+
+      private async Task<bool> UpdateUpdater() {
+         string repo = GetSetting("updateUpdater");
+         Updater up = new Updater(repo, updaterVersionPath, "/package/version");
+         QuavoTro.models.UpdateResponse ur = await up.CheckForUpdate();
+         if (ur.updateAvailable) {
+            UpdateWindow win = new UpdateWindow() { args=argsLine, updater=up };
+            win.Show();
+            win.DoUpdate(ur.remoteVersion.version);
+         }
+         return ur.updateAvailable;
+      }
+
+      private async Task<bool> UpdateAssist() {
+         string repo = GetSetting("updateAssist");
+         Updater up = new Updater(repo, assistVersionPath, "/package/version");
+         QuavoTro.models.UpdateResponse ur = await up.CheckForUpdate();
+         if (ur.updateAvailable) {
+            AssistWindow win = new AssistWindow() { args=argsLine, updater=up };
+            win.Show();
+            win.DoUpdate(ur.remoteVersion.version);
+         }
+         return ur.updateAvailable;
+      }
+
+      private async Task<bool> UpdateData() {
+         string repo = GetSetting("updateData");
+         Updater up = new Updater(repo, dataVersionPath, "/kim-assist/version");
+         QuavoTro.models.UpdateResponse ur = await up.CheckForUpdate();
+         if (ur.updateAvailable) {
+            MainWindow win = new MainWindow() { args=argsLine, updater=up };
+            win.Show();
+            win.DoUpdate(ur.remoteVersion.version);
+         }
+         return ur.updateAvailable;
+      }
+
+      public string GetSetting(string key) {
+         return ConfigurationManager.AppSettings[key];
+      }
+   }
+}
