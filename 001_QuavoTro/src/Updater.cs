@@ -88,7 +88,7 @@ namespace QuavoTro
             updateThread.Start();
         }
 
-        public void ExtractZip(string zipPath, string extractPath, string movePath)
+        public void ExtractZip(string zipPath, string extractPath, string movePath = null)
         {
             try
             {
