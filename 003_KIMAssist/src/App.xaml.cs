@@ -29,7 +29,7 @@ namespace KIM_Assist {
          }
 
          try {
-            foreach(Process item in Process.GetProcessesByName("KIM Updater"))
+            foreach(Process item in Process.GetProcessesByName("EVVETIA Updater"))
             {
                item.Kill();
             }
@@ -81,7 +81,7 @@ namespace KIM_Assist {
 
       private async Task<bool> UpdateData() {
          string repo = GetSetting("updateData");
-         Updater up = new Updater(repo, dataVersionPath, "/kim-assist/version");
+         Updater up = new Updater(repo, dataVersionPath, "/evvetia-assist/version");
          QuavoTro.models.UpdateResponse ur = await up.CheckForUpdate();
          if (ur.updateAvailable) {
             MainWindow win = new MainWindow() { args=argsLine, updater=up };
