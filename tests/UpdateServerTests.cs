@@ -35,11 +35,11 @@ namespace Tests
             Directory.Delete(served, true);
         }
 
-        private Task<UpdateResponse> Check(string localVersion, string url)
+        private Task<UpdateResponse> Check(string localVersion)
         {
             string versionFile = Path.Combine(served, "assist.xml");
             File.WriteAllText(versionFile, "<package><version>" + localVersion + "</version></package>");
-            return new Updater(url, versionFile, "/package/version").CheckForUpdate();
+            return new Updater(endpoint, versionFile, "/package/version").CheckForUpdate();
         }
 
         [Fact]
@@ -47,18 +47,18 @@ namespace Tests
         {
             File.WriteAllText(Path.Combine(served, "assist", "release"), "1.10.0");
 
-            UpdateResponse newer = await Check("1.9.0", endpoint);
+            UpdateResponse newer = await Check("1.9.0");
             Assert.True(newer.updateAvailable);
             Assert.Equal("1.10.0", newer.remoteVersion.version);
 
-            Assert.False((await Check("1.10.0", endpoint)).updateAvailable);
+            Assert.False((await Check("1.10.0")).updateAvailable);
         }
 
         [Fact]
         public async Task CheckForUpdateReportsNoneWhenNothingAnswers()
         {
             server.Close();
-            Assert.False((await Check("1.0.0", endpoint)).updateAvailable);
+            Assert.False((await Check("1.0.0")).updateAvailable);
         }
 
         private AsyncCompletedEventArgs Download(string version, string zipName)
