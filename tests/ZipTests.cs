@@ -26,18 +26,19 @@ namespace Tests
         }
 
         [Fact]
-        public void ExtractToDirectoryOverwritesFilesAndRefusesEntriesOutsideTheFolder()
+        public void ExtractToDirectoryOverwritesFilesMakesTheirFoldersAndRefusesEntriesOutsideTheFolder()
         {
             string root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             string folder = Path.Combine(root, "assist");
             Directory.CreateDirectory(Path.Combine(folder, "lib"));
             File.WriteAllText(Path.Combine(folder, "lib", "a.txt"), "old");
 
-            using (ZipArchive archive = Archive("lib/", "lib/a.txt"))
+            using (ZipArchive archive = Archive("lib/", "lib/a.txt", "bin/b.txt"))
             {
                 Zip.ExtractToDirectory(archive, folder, true);
             }
             Assert.Equal("new", File.ReadAllText(Path.Combine(folder, "lib", "a.txt")));
+            Assert.Equal("new", File.ReadAllText(Path.Combine(folder, "bin", "b.txt")));
 
             using (ZipArchive archive = Archive("../x"))
             {
