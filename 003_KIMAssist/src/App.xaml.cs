@@ -32,6 +32,7 @@ namespace KIM_Assist {
             foreach(Process item in Process.GetProcessesByName("EVVETIA Updater"))
             {
                item.Kill();
+               item.WaitForExit();
             }
 
             if (!await UpdateUpdater()) {
@@ -59,36 +60,36 @@ namespace KIM_Assist {
          string repo = GetSetting("updateUpdater");
          Updater up = new Updater(repo, updaterVersionPath, "/package/version");
          QuavoTro.models.UpdateResponse ur = await up.CheckForUpdate();
-         if (ur.updateAvailable) {
+         if (ur != null && ur.updateAvailable) {
             UpdateWindow win = new UpdateWindow() { args=argsLine, updater=up };
             win.Show();
             win.DoUpdate(ur.remoteVersion.version);
          }
-         return ur.updateAvailable;
+         return ur != null && ur.updateAvailable;
       }
 
       private async Task<bool> UpdateAssist() {
          string repo = GetSetting("updateAssist");
          Updater up = new Updater(repo, assistVersionPath, "/package/version");
          QuavoTro.models.UpdateResponse ur = await up.CheckForUpdate();
-         if (ur.updateAvailable) {
+         if (ur != null && ur.updateAvailable) {
             AssistWindow win = new AssistWindow() { args=argsLine, updater=up };
             win.Show();
             win.DoUpdate(ur.remoteVersion.version);
          }
-         return ur.updateAvailable;
+         return ur != null && ur.updateAvailable;
       }
 
       private async Task<bool> UpdateData() {
          string repo = GetSetting("updateData");
          Updater up = new Updater(repo, dataVersionPath, "/evvetia-assist/version");
          QuavoTro.models.UpdateResponse ur = await up.CheckForUpdate();
-         if (ur.updateAvailable) {
+         if (ur != null && ur.updateAvailable) {
             MainWindow win = new MainWindow() { args=argsLine, updater=up };
             win.Show();
             win.DoUpdate(ur.remoteVersion.version);
          }
-         return ur.updateAvailable;
+         return ur != null && ur.updateAvailable;
       }
 
       public string GetSetting(string key) {
