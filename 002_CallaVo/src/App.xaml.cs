@@ -30,6 +30,7 @@ namespace CallaVo {
             try {
                 foreach (Process p in Process.GetProcessesByName("EVVETIA Assist")) {
                     p.Kill();
+                    p.WaitForExit();
                 }
             }catch{}
             applyUpdate();
