@@ -5,7 +5,7 @@ using System.Windows;
 
 namespace KIM_Assist {
    /// <summary>
-   /// Interaction logic for UpdaterWindow.xaml
+   /// Interaction logic for UpdateWindow.xaml
    /// </summary>
    public partial class UpdateWindow : Window {
       public string args = "";
