@@ -32,21 +32,21 @@ namespace QuavoTro
             }
         }
 
-        public async Task<string> Get(string enpoint)
+        public async Task<string> Get(string endpoint)
         {
-            using (HttpResponseMessage response = await Requester(enpoint))
+            using (HttpResponseMessage response = await Requester(endpoint))
             {
                 return await response.Content.ReadAsStringAsync();
             }
         }
         public void Download(string version, string zipName, DownloadProgressChangedEventHandler DownloadProgressChanged, AsyncCompletedEventHandler DownloadCompleted)
         {
-            using (WebClient z = new WebClient())
+            using (WebClient client = new WebClient())
             {
                 // Set UP Request
-                z.DownloadProgressChanged += DownloadProgressChanged;
-                z.DownloadFileCompleted += DownloadCompleted;
-                z.DownloadFileAsync(new Uri(updateApi + "dist/" + version), zipName);
+                client.DownloadProgressChanged += DownloadProgressChanged;
+                client.DownloadFileCompleted += DownloadCompleted;
+                client.DownloadFileAsync(new Uri(updateApi + "dist/" + version), zipName);
             }
         }
     }

@@ -52,12 +52,12 @@ namespace QuavoTro
 
         public static void ExecuteCommand(string dir, string exe, string args)
         {
-            string currentEnterPath = AppDomain.CurrentDomain.BaseDirectory + dir + @"\";
-            Process cmd = Process.Start(new ProcessStartInfo(currentEnterPath + exe, args)
+            string workingDirectory = AppDomain.CurrentDomain.BaseDirectory + dir + @"\";
+            Process cmd = Process.Start(new ProcessStartInfo(workingDirectory + exe, args)
             {
                 CreateNoWindow = true,
                 UseShellExecute = false,
-                WorkingDirectory = currentEnterPath,
+                WorkingDirectory = workingDirectory,
                 RedirectStandardError = true,
                 RedirectStandardOutput = false,
             });

@@ -4,12 +4,12 @@ namespace QuavoTro.models
 {
     public class VersionResponse
     {
-        public bool succes;
+        public bool success;
         public string version;
 
         public VersionResponse(bool s, string v)
         {
-            succes = s;
+            success = s;
             version = v;
         }
     }
