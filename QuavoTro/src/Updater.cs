@@ -6,7 +6,6 @@ using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml;
-using SysIO = System.IO;
 using QuavoTro.models;
 
 namespace QuavoTro

@@ -12,15 +12,13 @@ namespace QuavoTro.models
         {
             currentVersion = current;
             remoteVersion = remote;
-            var intCheck = CompairVersion(current.version, remote.version);
-            this.updateAvailable = intCheck < 0;
+            this.updateAvailable = CompareVersion(current.version, remote.version) < 0;
         }
-        public static int CompairVersion(string v1, string v2)
+        public static int CompareVersion(string v1, string v2)
         {
             Version version1 = new Version(v1);
             Version version2 = new Version(v2);
-            var result = version1.CompareTo(version2);
-            return result;
+            return version1.CompareTo(version2);
         }
     }
 }
