@@ -39,8 +39,7 @@ namespace CallaVo {
         private void applyUpdate() {
             FileInfo fi = new FileInfo(zipPath);
             if (fi.Exists) {
-                ZipArchive archive = null;
-                using (archive = ZipFile.OpenRead(zipPath)) {
+                using (ZipArchive archive = ZipFile.OpenRead(zipPath)) {
                     // Extraction goes one folder up from the working directory, with the last
                     // argument set to true.
                     QuavoTro.Zip.ExtractToDirectory(archive, "../", true);
