@@ -19,9 +19,9 @@ namespace KIM_Assist {
 
       private async void App_Startup(object sender, StartupEventArgs e) {
          for (int i = 0; i != e.Args.Length; ++i) {
-            string[] x = e.Args[i].Split('=');
-            if (x.Length == 2) {
-               argsLine += " " + x[0] + "=\"" + x[1] +"\"";
+            string[] argSplit = e.Args[i].Split('=');
+            if (argSplit.Length == 2) {
+               argsLine += " " + argSplit[0] + "=\"" + argSplit[1] +"\"";
             }
             else {
                argsLine += " " + e.Args[i];
@@ -38,17 +38,17 @@ namespace KIM_Assist {
             if (!await UpdateUpdater()) {
                if (!await UpdateAssist()) {
                   if (!await UpdateData()) {
-                     LunchProgram();
+                     LaunchProgram();
                   }
                }
             }
          }
          catch (Exception) {
-            LunchProgram();
+            LaunchProgram();
          }
       }
 
-      private void LunchProgram() {
+      private void LaunchProgram() {
          if (!QuavoTro.Shell.RunJavaProgram(argsLine)) {
             MessageBox.Show("Die Datei data.xml ist nicht vorhanden. KIM Assist kann nicht gestartet werden.");
          }
