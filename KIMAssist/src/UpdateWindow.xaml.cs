@@ -20,13 +20,13 @@ namespace KIM_Assist {
       }
 
       private void DownloadProgressChanged(object sender, System.Net.DownloadProgressChangedEventArgs e) {
-         double bytesIn = double.Parse(e.BytesReceived.ToString());
-         double totalBytes = double.Parse(e.TotalBytesToReceive.ToString());
+         double bytesIn = e.BytesReceived;
+         double totalBytes = e.TotalBytesToReceive;
          double percentage = bytesIn / totalBytes * 100;
 
          this.Dispatcher.Invoke(() => {
-            Percent.Content = int.Parse(Math.Truncate(percentage).ToString()) + "%";
-            DownloadProgress.Value = int.Parse(Math.Truncate(percentage).ToString());
+            Percent.Content = Convert.ToInt32(Math.Truncate(percentage)) + "%";
+            DownloadProgress.Value = Convert.ToInt32(Math.Truncate(percentage));
          });
       }
 
